@@ -1,0 +1,18 @@
+namespace Microsoft.Extensions.DependencyInjection
+
+{
+
+    /// <summary>
+    /// Gives setup code the settings and service collection being configured.
+    /// </summary>
+    public interface IGraphQLObjectBuilder
+
+    {
+
+        Sellaro.AspNetCore.GraphQL.GraphQLSettings Settings { get; }
+
+        IServiceCollection Services { get; }
+
+    }
+
+}
