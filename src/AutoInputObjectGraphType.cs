@@ -5,12 +5,12 @@ namespace Sellaro.AspNetCore.GraphQL {
     /// <summary>
     /// Input type for T whose fields are filled in by the builder at construction.
     /// </summary>
-    public class AutoInputGraphObjectType<T> : InputObjectGraphType<T> {
+    public class AutoInputObjectGraphType<T> : InputObjectGraphType<T> {
 
-        public AutoInputGraphObjectType(ObjectGraphTypeBuilder objectGraphTypeBuilder) {
+        public AutoInputObjectGraphType(ObjectGraphTypeBuilder objectGraphTypeBuilder) {
             // The CLR name of T becomes the input type name.
             Name = typeof(T).Name;
-            objectGraphTypeBuilder.BuildProperties(this);
+            objectGraphTypeBuilder.AddFields(this);
         }
     }
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
+using System.Threading.Tasks;
 using GraphQL;
 using GraphQL.Resolvers;
 using Microsoft.AspNetCore.Http;
@@ -50,6 +51,11 @@ namespace Sellaro.AspNetCore.GraphQL
         _logger.LogError(e, "fail to execute method " + _methodInfo.DeclaringType!.Name + "::" + _methodInfo.Name);
         throw;
       }
+    }
+
+    public ValueTask<object?> ResolveAsync(IResolveFieldContext context)
+    {
+      return new ValueTask<object?>(Resolve(context));
     }
 
     private static object GetArgument(IResolveFieldContext context, ParameterInfo parameter)

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Reflection;
 using Microsoft.AspNetCore.Http;
+using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 using Sellaro.AspNetCore.GraphQL.Utility;
 using GraphQL;
@@ -460,7 +461,7 @@ namespace Sellaro.AspNetCore.GraphQL
         return;
       }
 
-      var graphQLAttribute = methodInfo.GetCustomAttribute<GraphQLAttribute>()
+      var graphQLAttribute = methodInfo.GetCustomAttribute<Query.GraphQLAttribute>()
                              ?? throw new SellaroValidationException($"方法 {methodInfo.Name} 未定义 GraphQLAttribute");
 
       var type = graphQLAttribute.Type;

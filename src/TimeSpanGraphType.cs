@@ -1,5 +1,5 @@
 using System;
-using GraphQL.Language.AST;
+using GraphQLParser.AST;
 using GraphQL.Types;
 
 namespace Sellaro.AspNetCore.GraphQL
@@ -24,9 +24,9 @@ namespace Sellaro.AspNetCore.GraphQL
       return value==null ? null : TimeSpan.Parse(value?.ToString()!);
     }
 
-    public override object? ParseLiteral(IValue value)
+    public override object? ParseLiteral(GraphQLValue value)
     {
-      return value.Value==null ? null : TimeSpan.Parse(value.Value!.ToString()!);
+      return value is GraphQLNullValue ? null : value is GraphQLStringValue s ? TimeSpan.Parse((string)s.Value) : ThrowLiteralConversionError(value);
     }
   }
 }

@@ -1,4 +1,6 @@
 using Newtonsoft.Json;
+using Sellaro.AspNetCore.GraphQL.Query;
+using Sellaro.GraphQL;
 
 
 
@@ -13,7 +15,7 @@ using System.Collections.Generic;
 namespace Sellaro.AspNetCore.GraphQL.GqlDynamicFetch
 
 {
-    public class GqlDynamicFetchInput
+    public class GqlDynamicFetchInput : PageInfo
 
     {
 

@@ -38,7 +38,7 @@ namespace Sellaro.AspNetCore.GraphQL.Utility
         /// Output types use AutoObjectGraphType for complex members; isRequried wraps the result in
         /// NonNullGraphType.
         /// </summary>
-        public static Type GetOutputGraphObjectType(MemberInfo memberInfo, Type memberType, bool isRequried)
+        public static Type GetOutputGraphObjectType(this MemberInfo memberInfo, Type memberType, bool isRequried)
         {
 
             var t = GetOutputGraphObjectType(memberInfo, memberType, typeof(AutoObjectGraphType<>));
@@ -61,7 +61,7 @@ namespace Sellaro.AspNetCore.GraphQL.Utility
         /// The parameter type doubles as the member info, so attributes such as DataType are read
         /// from the type itself.
         /// </summary>
-        public static Type GetInputGraphObjectType(Type parameterType, bool isRequired)
+        public static Type GetInputGraphObjectType(this Type parameterType, bool isRequired)
         {
 
             var it = GetOutputGraphObjectType(parameterType, parameterType, typeof(AutoInputObjectGraphType<>));
@@ -130,11 +130,11 @@ namespace Sellaro.AspNetCore.GraphQL.Utility
 
             // Registry mappings apply after the special cases above, so they cannot override
             // enums, byte[] or DateTime.
-            if (GraphTypeTypeRegistry.Get(memberType) != null)
+            if (SchemaTypes.BuiltInScalarMappings.TryGetValue(memberType, out var scalarType))
 
             {
 
-                return GraphTypeTypeRegistry.Get(memberType)!;
+                return scalarType;
 
             }
 

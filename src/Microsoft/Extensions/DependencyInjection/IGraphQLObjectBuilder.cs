@@ -9,7 +9,7 @@ namespace Microsoft.Extensions.DependencyInjection
 
     {
 
-        Sellaro.AspNetCore.GraphQL.GraphQLSettings Settings { get; }
+        Sellaro.AspNetCore.GraphQL.GraphQLSettings<global::GraphQL.Types.ISchema> Settings { get; }
 
         IServiceCollection Services { get; }
 
