@@ -82,8 +82,8 @@ namespace Sellaro.AspNetCore.GraphQL
           continue;
         }
 
-        // Each property yields two fields: the raw value and a string "<name>_fmt" variant.
-        var buildingFieldInfos = CreateFieldInfos<T>(propInfo)
+        // Each property yields the raw value and, on output types, a string "<name>_fmt" variant.
+        var buildingFieldInfos = CreateFieldInfos<T>(propInfo, target is IInputObjectGraphType)
           .Where(x => x != null);
 
         foreach (var buildingFieldInfo in buildingFieldInfos)
@@ -123,11 +123,15 @@ namespace Sellaro.AspNetCore.GraphQL
       public PropertyInfo PropertyInfo { get; }
     }
 
-    private IEnumerable<BuildingFieldInfo<T>> CreateFieldInfos<T>(PropertyInfo propInfo)
+    private IEnumerable<BuildingFieldInfo<T>> CreateFieldInfos<T>(PropertyInfo propInfo, bool isInput)
     {
       yield return CreatePropertyAccessor<T>(propInfo);
 
-      yield return CreatePropertyFmtAccessor<T>(propInfo);
+      // Input fields are mapped to writable members of T, which has no _fmt members.
+      if (!isInput)
+      {
+        yield return CreatePropertyFmtAccessor<T>(propInfo);
+      }
     }
 
     private BuildingFieldInfo<T> CreatePropertyAccessor<T>(PropertyInfo propInfo)
@@ -453,9 +457,13 @@ namespace Sellaro.AspNetCore.GraphQL
           Type = graphTypeType,
           Arguments = arguments,
           ResolvedType = resolvedType,
+          // GraphQL reuses ctx once the resolver returns, so the wrapper reads a copy taken now.
           Resolver = new FuncFieldResolver<Object>(ctx =>
-            new GraphQLMethodCallContextWarpper(
-              (t, s) => ctx.GetArgument(t, s))),
+          {
+            var copy = ctx.Copy();
+            return new GraphQLMethodCallContextWarpper(
+              (t, s) => copy.GetArgument(t, s));
+          }),
         });
 
         return;
