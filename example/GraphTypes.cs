@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using GraphQL.Types;
 using Sellaro.AspNetCore.GraphQL;
 using Sellaro.AspNetCore.GraphQL.Query;
