@@ -237,7 +237,7 @@ namespace Sellaro.AspNetCore.GraphQL
              || type == typeof(string)
              || type == typeof(TimeSpan)
              || type == typeof(decimal)
-             || type == typeof(Guid[])
+             || type == typeof(Guid)
              || type.IsEnum;
     }
 
@@ -394,7 +394,7 @@ namespace Sellaro.AspNetCore.GraphQL
       IHttpContextAccessor httpContextAccessor)
       where TGraphType : GraphType, IComplexGraphType
     {
-      target.Name = typeof(GraphType).Name;
+      target.Name = typeof(TGraphType).Name;
 
       var methods = targetType.GetMethods(
         BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly);

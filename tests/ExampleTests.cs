@@ -49,6 +49,9 @@ namespace Sellaro.AspNetCore.GraphQL.Tests
     public async Task ServiceMethodTakesArgumentsAndReportsErrors()
     {
       Assert.Equal("product", ErrorPath(await Post("{ product(id: 99) { name } }")));
+
+      var root = await Post("{ __schema { queryType { name } } }");
+      Assert.Equal("QueryGraphType", root.GetProperty("data").GetProperty("__schema").GetProperty("queryType").GetProperty("name").GetString());
     }
 
     [Fact]

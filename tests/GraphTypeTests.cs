@@ -30,6 +30,7 @@ namespace Sellaro.AspNetCore.GraphQL.Tests
       public int[] Numbers { get; set; }
       public List<int> NumberList { get; set; }
       public string[] Tags { get; set; }
+      public Guid? Key { get; set; }
       public Other Child { get; set; }
       [GraphQLProperty] public Other Forced { get; set; }
       [GraphQLExclude] public int Hidden { get; set; }
@@ -71,7 +72,7 @@ namespace Sellaro.AspNetCore.GraphQL.Tests
     public void ExcludedPropertiesDifferForByteAndStringArrays()
     {
       Assert.Equal(new[] { "Child", "Hidden" }, ObjectGraphTypeBuilder.GetExcludeProperties(typeof(Sample)));
-      Assert.Equal(new[] { "Tags", "Child", "Hidden" }, FieldsContext.GetExcludeProperties(typeof(Sample)));
+      Assert.Equal(new[] { "Tags", "Key", "Child", "Hidden" }, FieldsContext.GetExcludeProperties(typeof(Sample)));
     }
 
     [Fact]
