@@ -12,13 +12,14 @@ namespace Sellaro.AspNetCore.GraphQL.Tests
       public int Id { get; set; }
       public string Name { get; set; }
       public decimal Price { get; set; }
+      public int? Rank { get; set; }
     }
 
     private static readonly IQueryable<Row> Rows = new[]
     {
-      new Row { Id = 1, Name = "Apple", Price = 3.5m },
+      new Row { Id = 1, Name = "Apple", Price = 3.5m, Rank = 2 },
       new Row { Id = 2, Name = "Banana", Price = 1.25m },
-      new Row { Id = 3, Name = "Cherry", Price = 7m },
+      new Row { Id = 3, Name = "Cherry", Price = 7m, Rank = 1 },
     }.AsQueryable();
 
     private static int[] Ids(IQueryable<Row> rows) => rows.Select(x => x.Id).ToArray();
@@ -33,6 +34,7 @@ namespace Sellaro.AspNetCore.GraphQL.Tests
       Assert.Equal(new[] { 2 }, Ids(Entry("Price", "<", "2").Filter(Rows)));
       Assert.Equal(new[] { 2 }, Ids(Entry("Name", "=", "Banana").Filter(Rows)));
       Assert.Equal(new[] { 1, 3 }, Ids(Entry("Id", "in", null, "1", "3").Filter(Rows)));
+      Assert.Equal(new[] { 3 }, Ids(Entry("Rank", "in", null, "1").Filter(Rows)));
       Assert.Equal(new[] { 2 }, Ids(Entry("Name", "like", "nan").Filter(Rows)));
       Assert.Throws<NotSupportedException>(() => Entry("Name", "!=", "x").Filter(Rows));
     }

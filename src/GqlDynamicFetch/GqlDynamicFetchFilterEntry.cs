@@ -58,7 +58,7 @@ namespace Sellaro.AspNetCore.GraphQL.GqlDynamicFetch
 
                 {
 
-                    var n1 = Values.Select(x => Convert.ChangeType(x, p.PropertyType));
+                    var n1 = Values.Select(x => Convert.ChangeType(x, Nullable.GetUnderlyingType(p.PropertyType) ?? p.PropertyType));
 
                     var r = typeof(GqlDynamicFetchFilterEntry)
 
