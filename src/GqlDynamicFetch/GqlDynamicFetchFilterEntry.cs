@@ -50,31 +50,29 @@ namespace Sellaro.AspNetCore.GraphQL.GqlDynamicFetch
 
                 // Values are converted to the matching property's type so Contains compares like
                 // types; unknown properties keep strings.
-                var n = GetName();
+                var name = GetName();
 
-                var p = typeof(T).GetProperties().FirstOrDefault(x => x.Name.EqualsIgnoreCase(n, true));
+                var property = typeof(T).GetProperties().FirstOrDefault(x => x.Name.EqualsIgnoreCase(name, true));
 
-                if (p != null)
+                if (property != null)
 
                 {
 
-                    var n1 = Values.Select(x => Convert.ChangeType(x, Nullable.GetUnderlyingType(p.PropertyType) ?? p.PropertyType));
+                    var convertedValues = Values.Select(x => Convert.ChangeType(x, Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType));
 
-                    var r = typeof(GqlDynamicFetchFilterEntry)
+                    return typeof(GqlDynamicFetchFilterEntry)
 
                         .GetMethod("ToArray")
 
-                        .MakeGenericMethod(p.PropertyType)
+                        .MakeGenericMethod(property.PropertyType)
 
                         .Invoke(null, new[]
 
                         {
 
-                            n1
+                            convertedValues
 
                         });
-
-                    return r;
 
                 }
 
@@ -91,10 +89,10 @@ namespace Sellaro.AspNetCore.GraphQL.GqlDynamicFetch
         /// <summary>
         /// Public because it is found by name through reflection; renaming it breaks "in" filters.
         /// </summary>
-        public static T[] ToArray<T>(IEnumerable queryable)
+        public static T[] ToArray<T>(IEnumerable values)
         {
             // OfType drops items that are not T, including failed conversions to null.
-            return queryable.OfType<T>().ToArray();
+            return values.OfType<T>().ToArray();
         }
 
 
