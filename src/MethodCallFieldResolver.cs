@@ -33,17 +33,15 @@ namespace Sellaro.AspNetCore.GraphQL
     {
       try
       {
-        var method = _methodInfo;
         // Requires an active HTTP request; outside one HttpContext is null and this throws.
-        var instance = _httpContextAccessor.HttpContext!.RequestServices.GetRequiredService(method.ReflectedType!);
+        var instance = _httpContextAccessor.HttpContext!.RequestServices.GetRequiredService(_methodInfo.ReflectedType!);
         var args = new List<object>();
-        foreach (var parameter in method.GetParameters())
+        foreach (var parameter in _methodInfo.GetParameters())
         {
           args.Add(GetArgument(context, parameter));
         }
 
-        var ret = method.Invoke(instance, args.ToArray());
-        return ret;
+        return _methodInfo.Invoke(instance, args.ToArray());
       }
       catch (Exception e)
       {

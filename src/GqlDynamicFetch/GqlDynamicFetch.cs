@@ -42,7 +42,7 @@ namespace Sellaro.AspNetCore.GraphQL.GqlDynamicFetch
 
             return new GqlDynamicFetchOutput<TEntity>
             {
-                List = (query.Skip((input.PageIndex - 1) * input.PageSize).Take(input.PageSize)).ToList(),
+                List = query.Skip((input.PageIndex - 1) * input.PageSize).Take(input.PageSize).ToList(),
                 Count = count
             };
         }

@@ -49,9 +49,7 @@ namespace Sellaro.AspNetCore.GraphQL.Utility
 
             {
 
-                value = item;
-
-                return (T)value;
+                return item;
 
             }
 
