@@ -35,15 +35,15 @@ namespace Sellaro.AspNetCore.GraphQL.Utility
     {
 
         /// <summary>
-        /// Output types use AutoObjectGraphType for complex members; isRequried wraps the result in
+        /// Output types use AutoObjectGraphType for complex members; isRequired wraps the result in
         /// NonNullGraphType.
         /// </summary>
-        public static Type GetOutputGraphObjectType(this MemberInfo memberInfo, Type memberType, bool isRequried)
+        public static Type GetOutputGraphObjectType(this MemberInfo memberInfo, Type memberType, bool isRequired)
         {
 
             var t = GetOutputGraphObjectType(memberInfo, memberType, typeof(AutoObjectGraphType<>));
 
-            if (isRequried)
+            if (isRequired)
 
             {
 
@@ -64,17 +64,17 @@ namespace Sellaro.AspNetCore.GraphQL.Utility
         public static Type GetInputGraphObjectType(this Type parameterType, bool isRequired)
         {
 
-            var it = GetOutputGraphObjectType(parameterType, parameterType, typeof(AutoInputObjectGraphType<>));
+            var t = GetOutputGraphObjectType(parameterType, parameterType, typeof(AutoInputObjectGraphType<>));
 
             if (isRequired)
 
             {
 
-                return typeof(NonNullGraphType<>).MakeGenericType(it);
+                return typeof(NonNullGraphType<>).MakeGenericType(t);
 
             }
 
-            return it;
+            return t;
 
         }
 
