@@ -21,7 +21,7 @@ namespace Sellaro.AspNetCore.GraphQL
     public override object? ParseValue(object? value)
     {
       // Invalid text throws FormatException from TimeSpan.Parse.
-      return value==null ? null : TimeSpan.Parse(value?.ToString()!);
+      return value==null ? null : TimeSpan.Parse(value.ToString()!);
     }
 
     public override object? ParseLiteral(GraphQLValue value)
